@@ -45,6 +45,7 @@ namespace DevExpress.Data.Linq.Helpers {
                         break;
                     }
                 }
+                if (tmp_gi == null) { InconsistencyDetected(); return null; }
                 gi = tmp_gi;
             }
             if (IsLanded) return null;
