@@ -1,0 +1,4 @@
+namespace DevExpress.XtraScheduler.Printing {
+    public class SchedulerPrintStyleCollection {
+    }
+}

@@ -1,0 +1,25 @@
+// Stand-in for the maker's utility library: only what SchedulerControl calls.
+using System.Collections.Generic;
+using System.Windows.Forms;
+
+namespace DevExpress.Utils {
+    public interface IBatchUpdateable {
+    }
+    public interface IBatchUpdateHandler {
+    }
+    public interface IToolTipControlClient {
+    }
+    public class BatchUpdateHelper {
+        public BatchUpdateHelper(IBatchUpdateHandler handler) {
+        }
+    }
+    /// <summary>
+    /// Keeps the controls that show its tooltips.
+    /// </summary>
+    public class ToolTipController {
+        static readonly ToolTipController defaultController = new ToolTipController();
+        public readonly List<Control> ClientControls = new List<Control>();
+
+        public static ToolTipController DefaultController { get { return defaultController; } }
+    }
+}

@@ -1,0 +1,5 @@
+// Stand-in for the maker's menu library: only what SchedulerControl declares.
+namespace DevExpress.Utils.Menu {
+    public interface IDXManagerPopupMenu {
+    }
+}
