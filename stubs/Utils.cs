@@ -17,9 +17,7 @@ namespace DevExpress.Utils {
     /// Keeps the controls that show its tooltips.
     /// </summary>
     public class ToolTipController {
-        static readonly ToolTipController defaultController = new ToolTipController();
+        public static readonly ToolTipController DefaultController = new ToolTipController();
         public readonly List<Control> ClientControls = new List<Control>();
-
-        public static ToolTipController DefaultController { get { return defaultController; } }
     }
 }

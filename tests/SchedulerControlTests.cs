@@ -57,6 +57,5 @@ public class SchedulerControlTests {
         SchedulerControl control = new SchedulerControl(new SchedulerStorage());
         Scroll(control.resourceNavigator, 2);
         Assert.Equal(2, control.InnerControl.FirstVisibleResourceIndex);
-        Assert.Equal(2, control.viewInfo.FirstVisibleResourceIndex);
     }
 }

@@ -81,7 +81,7 @@ namespace DevExpress.XtraScheduler {
             services.AddService(typeof(SchedulerInplaceEditControllerEx), inplaceEditController);
         }
         protected internal virtual void CreateViewInfoForActiveView() {
-            viewInfo = new SchedulerViewInfo(innerControl.Start, innerControl.FirstVisibleResourceIndex);
+            viewInfo = new SchedulerViewInfo(innerControl.Start);
         }
         protected internal virtual void CreateDateTimeScrollBar() {
             dateTimeScrollBar = new HScrollBar();

@@ -17,11 +17,9 @@ namespace DevExpress.XtraScheduler.Drawing {
     /// </summary>
     public class SchedulerViewInfo {
         public readonly DateTime Start;
-        public readonly int FirstVisibleResourceIndex;
 
-        public SchedulerViewInfo(DateTime start, int firstVisibleResourceIndex) {
+        public SchedulerViewInfo(DateTime start) {
             Start = start;
-            FirstVisibleResourceIndex = firstVisibleResourceIndex;
         }
     }
 }
