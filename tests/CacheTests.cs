@@ -1,6 +1,8 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Linq.Expressions;
 using DevExpress.Data.Filtering;
 using DevExpress.Data.Linq.Helpers;
 using Xunit;
@@ -19,12 +21,12 @@ public class CacheTests {
     static List<Row> Sorted(List<Row> rows) {
         return rows.OrderBy(r => r.A).ThenByDescending(r => r.B).ThenBy(r => r.Id).ToList();
     }
-    static LinqServerModeKeyedCache MakeCache(List<Row> rows, int groupByCount) {
+    static LinqServerModeKeyedCache MakeCache(IQueryable source, int groupByCount) {
         LinqServerModeSortDescription[] sort = {
             new LinqServerModeSortDescription(new OperandProperty("A"), false),
             new LinqServerModeSortDescription(new OperandProperty("B"), true)
         };
-        return new LinqServerModeKeyedCache(new LinqServerModeCacheCreationArgs(rows.AsQueryable(), new OperandProperty("Id"), sort, groupByCount));
+        return new LinqServerModeKeyedCache(new LinqServerModeCacheCreationArgs(source, new OperandProperty("Id"), sort, groupByCount));
     }
 
     [Theory]
@@ -39,7 +41,7 @@ public class CacheTests {
     [InlineData(2, 3000)]
     public void RowByPosition(int groupByCount, int index) {
         List<Row> rows = MakeRows();
-        LinqServerModeKeyedCache cache = MakeCache(rows, groupByCount);
+        LinqServerModeKeyedCache cache = MakeCache(rows.AsQueryable(), groupByCount);
         Assert.Same(index < 0 || index >= rows.Count ? null : Sorted(rows)[index], cache.Indexer(index));
         Assert.False(cache.IsLanded);
     }
@@ -52,24 +54,56 @@ public class CacheTests {
     [InlineData(2, 1000)] // descends two levels
     public void PositionByKey(int groupByCount, int index) {
         List<Row> rows = MakeRows();
-        LinqServerModeKeyedCache cache = MakeCache(rows, groupByCount);
+        LinqServerModeKeyedCache cache = MakeCache(rows.AsQueryable(), groupByCount);
         Assert.Equal(index, cache.GetRowIndexByKey(Sorted(rows)[index].Id));
         Assert.False(cache.IsLanded);
     }
 
     [Fact]
     public void NullOrAbsentKey() {
-        LinqServerModeKeyedCache cache = MakeCache(MakeRows(), 1);
+        LinqServerModeKeyedCache cache = MakeCache(MakeRows().AsQueryable(), 1);
         Assert.Equal(-1, cache.GetRowIndexByKey(null));
         Assert.Equal(-1, cache.GetRowIndexByKey(-5));
         Assert.False(cache.IsLanded);
+    }
+
+    // Passes queries on to the source's provider and counts their enumerators not yet released.
+    class OpenCounter : IQueryable, IQueryProvider {
+        readonly IQueryable inner;
+        public readonly int[] Open;
+        public OpenCounter(IQueryable inner, int[] open) { this.inner = inner; Open = open; }
+        public Expression Expression { get { return inner.Expression; } }
+        public Type ElementType { get { return inner.ElementType; } }
+        public IQueryProvider Provider { get { return this; } }
+        public IQueryable CreateQuery(Expression expression) { return new OpenCounter(inner.Provider.CreateQuery(expression), Open); }
+        public IQueryable<T> CreateQuery<T>(Expression expression) { throw new NotSupportedException(); }
+        public object Execute(Expression expression) { return inner.Provider.Execute(expression); }
+        public T Execute<T>(Expression expression) { throw new NotSupportedException(); }
+        public IEnumerator GetEnumerator() {
+            Open[0]++;
+            IEnumerator en = inner.GetEnumerator();
+            try {
+                while (en.MoveNext()) yield return en.Current;
+            } finally {
+                Open[0]--;
+            }
+        }
+    }
+
+    [Fact]
+    public void KeyLookupReleasesItsQueries() {
+        List<Row> rows = MakeRows();
+        OpenCounter source = new OpenCounter(rows.AsQueryable(), new int[1]);
+        LinqServerModeKeyedCache cache = MakeCache(source, 0);
+        Assert.Equal(1500, cache.GetRowIndexByKey(Sorted(rows)[1500].Id));
+        Assert.Equal(0, source.Open[0]);
     }
 
     [Fact]
     public void LookupsOfCachedRows() {
         List<Row> rows = MakeRows();
         List<Row> sorted = Sorted(rows);
-        LinqServerModeKeyedCache cache = MakeCache(rows, 1);
+        LinqServerModeKeyedCache cache = MakeCache(rows.AsQueryable(), 1);
         object row = cache.Indexer(5);
         Assert.True(cache.Contains(row));
         Assert.Equal(5, cache.IndexOf(row));
@@ -84,7 +118,7 @@ public class CacheTests {
     [InlineData(true)]
     public void RowInsertedAfterKeysWereCachedLands(bool byKey) {
         List<Row> rows = MakeRows();
-        LinqServerModeKeyedCache cache = MakeCache(rows, 0);
+        LinqServerModeKeyedCache cache = MakeCache(rows.AsQueryable(), 0);
         cache.Indexer(1500);
         rows.Add(new Row { Id = -1, A = -1 });
         if (byKey)
@@ -97,7 +131,7 @@ public class CacheTests {
     [Fact]
     public void RowsLostAfterCountLand() {
         List<Row> rows = MakeRows();
-        LinqServerModeKeyedCache cache = MakeCache(rows, 1);
+        LinqServerModeKeyedCache cache = MakeCache(rows.AsQueryable(), 1);
         cache.Count();
         rows.RemoveRange(0, 500);
         Assert.Null(cache.Indexer(2990));

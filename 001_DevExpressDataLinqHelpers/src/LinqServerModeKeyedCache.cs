@@ -64,31 +64,32 @@ namespace DevExpress.Data.Linq.Helpers {
                     IEnumerator en = q.GetEnumerator();
 
                     int _topIndex = gi.TopRecordIndex;
-                    while (en.MoveNext()) {
-                        object _row = en.Current;
-                        object _key = GetKeyFromRow(_row);
+                    using (en as IDisposable)
+                        while (en.MoveNext()) {
+                            object _row = en.Current;
+                            object _key = GetKeyFromRow(_row);
 
-                        object knownKey;
-                        // A row landing on a position already keyed differently, or a key already
-                        // mapped elsewhere, means the source changed since it was cached.
-                        if (KeysByIndex.TryGetValue(_topIndex, out knownKey) && !KeyEquals(_key, knownKey)) {
-                            InconsistencyDetected();
-                            return null;
-                        }
-                        int knownIndex;
-                        if (IndexByKey.TryGetValue(_key, out knownIndex) && knownIndex != _topIndex) {
-                            InconsistencyDetected();
-                            return null;
-                        }
+                            object knownKey;
+                            // A row landing on a position already keyed differently, or a key already
+                            // mapped elsewhere, means the source changed since it was cached.
+                            if (KeysByIndex.TryGetValue(_topIndex, out knownKey) && !KeyEquals(_key, knownKey)) {
+                                InconsistencyDetected();
+                                return null;
+                            }
+                            int knownIndex;
+                            if (IndexByKey.TryGetValue(_key, out knownIndex) && knownIndex != _topIndex) {
+                                InconsistencyDetected();
+                                return null;
+                            }
 
-                        if (!RowsByIndex.ContainsKey(_topIndex)) {
-                            RowsByIndex.Add(_topIndex, _row);
-                            KeysByIndex[_topIndex] = _key;
-                            IndexByKey[_key] = _topIndex;
+                            if (!RowsByIndex.ContainsKey(_topIndex)) {
+                                RowsByIndex.Add(_topIndex, _row);
+                                KeysByIndex[_topIndex] = _key;
+                                IndexByKey[_key] = _topIndex;
+                            }
+                            _topIndex++;
+                            take--;
                         }
-                        _topIndex++;
-                        take--;
-                    }
                     // Fewer or more rows than expected also means the group counts are stale.
                     if (take != 0)
                         InconsistencyDetected();
@@ -154,15 +155,16 @@ namespace DevExpress.Data.Linq.Helpers {
                 try {
                     IEnumerator _en = Args.Q.AppendWhere(new InOperator(Args.KeyCriteria, c.ToArray())).GetEnumerator();
                     int _count = 0;
-                    while (_en.MoveNext()) {
-                        object _row = _en.Current;
-                        object _key = GetKeyFromRow(_row);
-                        // Every returned row must have a key already cached by position; a row
-                        // outside the requested keys throws here and lands the cache.
-                        int _index = IndexByKey[_key];
-                        RowsByIndex.Add(_index, _row);
-                        _count++;
-                    }
+                    using (_en as IDisposable)
+                        while (_en.MoveNext()) {
+                            object _row = _en.Current;
+                            object _key = GetKeyFromRow(_row);
+                            // Every returned row must have a key already cached by position; a row
+                            // outside the requested keys throws here and lands the cache.
+                            int _index = IndexByKey[_key];
+                            RowsByIndex.Add(_index, _row);
+                            _count++;
+                        }
                     // A count mismatch means some requested keys no longer exist in the source.
                     if (_count != c.Count) InconsistencyDetected();
                 } catch (Exception ex) {
@@ -185,8 +187,10 @@ namespace DevExpress.Data.Linq.Helpers {
             object row = null;
             try {
                 IEnumerator en = Args.Q.AppendWhere(Args.KeyCriteria == new OperandValue(key)).GetEnumerator();
-                if (!en.MoveNext()) return -1; // key not found, exit point #0
-                row = en.Current;
+                using (en as IDisposable) {
+                    if (!en.MoveNext()) return -1; // key not found, exit point #0
+                    row = en.Current;
+                }
             } catch (Exception) {
                 return -1;
             }
@@ -283,25 +287,26 @@ namespace DevExpress.Data.Linq.Helpers {
             try {
                 IEnumerator en = limitedByGroupKeys.GetEnumerator();
                 int topIndex = reversed ? group.TopRecordIndex + group.ChildDataRowCount - 1 : group.TopRecordIndex;
-                while (en.MoveNext()) {
-                    object key = en.Current;
-                    int keyRowIndex;
-                    if (IndexByKey.TryGetValue(key, out keyRowIndex)) {
-                        if (keyRowIndex != topIndex) {
-                            InconsistencyDetected();
-                            return;
+                using (en as IDisposable)
+                    while (en.MoveNext()) {
+                        object key = en.Current;
+                        int keyRowIndex;
+                        if (IndexByKey.TryGetValue(key, out keyRowIndex)) {
+                            if (keyRowIndex != topIndex) {
+                                InconsistencyDetected();
+                                return;
+                            }
+                        } else {
+                            if (KeysByIndex.ContainsKey(topIndex)) {
+                                InconsistencyDetected();
+                                return;
+                            }
+                            IndexByKey.Add(key, topIndex);
+                            KeysByIndex.Add(topIndex, key);
                         }
-                    } else {
-                        if (KeysByIndex.ContainsKey(topIndex)) {
-                            InconsistencyDetected();
-                            return;
-                        }
-                        IndexByKey.Add(key, topIndex);
-                        KeysByIndex.Add(topIndex, key);
+                        if (reversed) topIndex--;
+                        else topIndex++;
                     }
-                    if (reversed) topIndex--;
-                    else topIndex++;
-                }
                 if (reversed) { if (topIndex != group.TopRecordIndex + group.ChildDataRowCount - 1 - validateRowCount) InconsistencyDetected(); }
                 else if (topIndex != group.TopRecordIndex + validateRowCount) InconsistencyDetected();
             } catch (Exception ex) {
