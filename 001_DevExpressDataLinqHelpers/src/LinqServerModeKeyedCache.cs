@@ -118,7 +118,7 @@ namespace DevExpress.Data.Linq.Helpers {
                         if (gi.ChildDataRowCount <= MagicNumberFetchKeysAllThreshold || gi.ChildDataRowCount <= _t2) {
                             rev = false;
                             take2 = gi.ChildDataRowCount; // no need to take all data rows
-                            q = AddGroupWhere(Args.Q, gi).MakeSelect(Args.KeyCriteria); ;
+                            q = AddGroupWhere(Args.Q, gi).MakeSelect(Args.KeyCriteria);
                         } else {
                             rev = _rev;
                             take2 = _t2;
