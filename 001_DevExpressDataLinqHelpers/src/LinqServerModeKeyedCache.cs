@@ -36,17 +36,17 @@ namespace DevExpress.Data.Linq.Helpers {
                 if (prop >= Args.GroupByCount) break;
                 if (gi.ChildDataRowCount <= MagicNumberFetchRowsFetchAllThreshold) break;
 
-                LinqServerModeListSourceGroupInfo tmp_gi = null;
-                foreach (LinqServerModeListSourceGroupInfo _tmp_gi in GetGroupInfo(gi)) {
+                LinqServerModeListSourceGroupInfo containingChild = null;
+                foreach (LinqServerModeListSourceGroupInfo _child in GetGroupInfo(gi)) {
                     // The first child whose range ends past index contains it, because children
                     // are enumerated in row order.
-                    if (_tmp_gi.TopRecordIndex + _tmp_gi.ChildDataRowCount > index) {
-                        tmp_gi = _tmp_gi;
+                    if (_child.TopRecordIndex + _child.ChildDataRowCount > index) {
+                        containingChild = _child;
                         break;
                     }
                 }
-                if (tmp_gi == null) { InconsistencyDetected(); return null; }
-                gi = tmp_gi;
+                if (containingChild == null) { InconsistencyDetected(); return null; }
+                gi = containingChild;
             }
             if (IsLanded) return null;
             // Rows are loaded directly when the whole group fits or when index lies within the
@@ -102,58 +102,58 @@ namespace DevExpress.Data.Linq.Helpers {
                         int _r = index - gi.TopRecordIndex;
                         // _r counts rows above index in the group, _bottom rows below it; scanning
                         // from the end is chosen only when the bottom side is clearly shorter,
-                        // e.g. _r=900, _bottom=500 gives _f=750 and a reversed scan.
+                        // e.g. _r=900, _bottom=500 gives _weightedBottom=750 and a reversed scan.
                         int _bottom = gi.ChildDataRowCount - _r - 1;
-                        int _f = _bottom * 3 / 2;
-                        bool _rev = _f < _r;
+                        int _weightedBottom = _bottom * 3 / 2;
+                        bool _rev = _weightedBottom < _r;
                         int _take = _rev ? _bottom : _r;
                         _take += MagicNumberRowsInScreen;
-                        int _t2 = MagicNumberRowsInScreen;
-                        while (_t2 <= _take) _t2 *= 2;
-                        int take2;
+                        int _window = MagicNumberRowsInScreen;
+                        while (_window <= _take) _window *= 2;
+                        int expectedKeyCount;
                         bool rev;
                         IQueryable q;
                         // Small groups (at most 2048 rows by default) or windows covering the
                         // whole group fetch every key without Take.
-                        if (gi.ChildDataRowCount <= MagicNumberFetchKeysAllThreshold || gi.ChildDataRowCount <= _t2) {
+                        if (gi.ChildDataRowCount <= MagicNumberFetchKeysAllThreshold || gi.ChildDataRowCount <= _window) {
                             rev = false;
-                            take2 = gi.ChildDataRowCount; // no need to take all data rows
+                            expectedKeyCount = gi.ChildDataRowCount; // no need to take all data rows
                             q = AddGroupWhere(Args.Q, gi).MakeSelect(Args.KeyCriteria);
                         } else {
                             rev = _rev;
-                            take2 = _t2;
+                            expectedKeyCount = _window;
                             q = rev ? Args.QReversed : Args.Q;
                             q = AddGroupWhere(q, gi);
-                            q = q.MakeSelect(Args.KeyCriteria).Take(_t2);
+                            q = q.MakeSelect(Args.KeyCriteria).Take(_window);
                         }
-                        FillKeys(q, gi, take2, rev);
+                        FillKeys(q, gi, expectedKeyCount, rev);
                         if (IsLanded) return null;
                     } catch (Exception ex) {
                         CrashLanding(ex);
                     }
                 }
-                List<CriteriaOperator> c = new List<CriteriaOperator>();
+                List<CriteriaOperator> missingKeys = new List<CriteriaOperator>();
                 int toFill = MagicNumberFetchRowsInSize;
                 // Collects up to 32 missing keys, scanning up to 48 positions forward from index
                 // and then backward, so rows on both sides of the visible position are loaded in
                 // one query.
                 int fetchSize = toFill * 3 / 2;
-                for (int i = index; i < index + fetchSize && c.Count < toFill; i++) {
+                for (int i = index; i < index + fetchSize && missingKeys.Count < toFill; i++) {
                     if (!RowsByIndex.ContainsKey(i)) {
                         object key;
                         if (KeysByIndex.TryGetValue(i, out key))
-                            c.Add(new OperandValue(key));
+                            missingKeys.Add(new OperandValue(key));
                     }
                 }
-                for (int i = index - 1; i > index - fetchSize && c.Count < toFill; i--) {
+                for (int i = index - 1; i > index - fetchSize && missingKeys.Count < toFill; i--) {
                     if (!RowsByIndex.ContainsKey(i)) {
                         object key;
                         if (KeysByIndex.TryGetValue(i, out key))
-                            c.Add(new OperandValue(key));
+                            missingKeys.Add(new OperandValue(key));
                     }
                 }
                 try {
-                    IEnumerator _en = Args.Q.AppendWhere(new InOperator(Args.KeyCriteria, c.ToArray())).GetEnumerator();
+                    IEnumerator _en = Args.Q.AppendWhere(new InOperator(Args.KeyCriteria, missingKeys.ToArray())).GetEnumerator();
                     int _count = 0;
                     using (_en as IDisposable)
                         while (_en.MoveNext()) {
@@ -166,7 +166,7 @@ namespace DevExpress.Data.Linq.Helpers {
                             _count++;
                         }
                     // A count mismatch means some requested keys no longer exist in the source.
-                    if (_count != c.Count) InconsistencyDetected();
+                    if (_count != missingKeys.Count) InconsistencyDetected();
                 } catch (Exception ex) {
                     CrashLanding(ex);
                 }
