@@ -206,20 +206,20 @@ namespace DevExpress.Data.Linq.Helpers {
                 if (prop >= Args.GroupByCount) break;
                 object val = EvaluateOnInstance(row, Args.SortDescription[prop].SortExpression);
 
-                LinqServerModeListSourceGroupInfo tmp_gi = null;
-                foreach (LinqServerModeListSourceGroupInfo _tmp_gi in GetGroupInfo(gi)) {
+                LinqServerModeListSourceGroupInfo matchingChild = null;
+                foreach (LinqServerModeListSourceGroupInfo _child in GetGroupInfo(gi)) {
                     // The row's value for the next grouping level selects the child group; no
                     // match means the group info is stale.
-                    if (KeyEquals(val, _tmp_gi.GroupValue)) {
-                        tmp_gi = _tmp_gi;
+                    if (KeyEquals(val, _child.GroupValue)) {
+                        matchingChild = _child;
                         break;
                     }
                 }
-                if (tmp_gi == null) { // exit point #2
+                if (matchingChild == null) { // exit point #2
                     InconsistencyDetected();
                     return -1;
                 }
-                gi = tmp_gi;
+                gi = matchingChild;
             }
             {
                 IQueryable q = AddGroupWhere(Args.Q, gi).MakeSelect(Args.KeyCriteria);
@@ -227,39 +227,39 @@ namespace DevExpress.Data.Linq.Helpers {
                 // in the group, since lookups usually hit the edges.
                 if (gi.ChildDataRowCount > MagicNumberFetchKeysAllThreshold) {
                     int _limit = MagicNumberFetchKeysTop;
-                    bool flag1 = true;
+                    bool topKeysCached = true;
                     for (int i = 0; i < _limit; i++) {
                         if (!KeysByIndex.ContainsKey(i + gi.TopRecordIndex)) {
-                            flag1 = false;
+                            topKeysCached = false;
                             break;
                         }
                     }
-                    if (!flag1) {
+                    if (!topKeysCached) {
                         FillKeys(q.Take(_limit), gi, _limit, false);
                         if (IndexByKey.TryGetValue(key, out index)) return index; // exit point #3
                     }
-                    bool flag2 = true;
+                    bool bottomKeysCached = true;
                     for (int i = 0; i < _limit; i++) {
                         if (!KeysByIndex.ContainsKey(gi.TopRecordIndex + gi.ChildDataRowCount - 1 - i)) {
-                            flag2 = false;
+                            bottomKeysCached = false;
                             break;
                         }
                     }
-                    if (!flag2) {
+                    if (!bottomKeysCached) {
                         IQueryable qr = AddGroupWhere(Args.QReversed, gi).MakeSelect(Args.KeyCriteria);
                         FillKeys(qr.Take(_limit), gi, _limit, true);
                         if (IndexByKey.TryGetValue(key, out index)) return index; // exit point #4
                     }
                 }
 
-                bool flag = true;
+                bool allKeysCached = true;
                 for (int i = 0; i < gi.ChildDataRowCount; i++) {
                     if (!KeysByIndex.ContainsKey(i + gi.TopRecordIndex)) {
-                        flag = false;
+                        allKeysCached = false;
                         break;
                     }
                 }
-                if (!flag) {
+                if (!allKeysCached) {
                     FillKeys(q, gi, gi.ChildDataRowCount, false);
                     if (IndexByKey.TryGetValue(key, out index)) return index; // exit point #5
                 }
